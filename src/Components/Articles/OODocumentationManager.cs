@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using DRATERIA.Core.Internal;
 using DRATERIA.Core.Interfaces;
 using DRATERIA.Core.Enums;
-using DRATERIA.CoreBase.Interfaces;
 using DRATERIA.Presentation.Component.Base;
 using DRATERIA.Presentation.Component.Base.Components.Documentation;
 using DRATERIA.Presentation.Component.Tools.Components.CodeEditor;

@@ -6,7 +6,6 @@ namespace DRATERIA.Documentation.Components.Pages
     using DRATERIA.Presentation.Component.Base;
     using DRATERIA.Presentation.Component.Base.Components.Container;
     using DRATERIA.Presentation.Enums;
-    using DRATERIA.Presentation.Toolbar;
     using Microsoft.AspNetCore.Http;
     using DRATERIA.Documentation.Components.ApiDoc;
     using Microsoft.AspNetCore.Components.Routing;
