@@ -113,7 +113,7 @@ namespace DRATERIA.Presentation.Component.Tools.Components.MarkDownViewer
 
 namespace DRATERIA.Presentation.Component.Base.Components.Documentation
 {
-    /// <summary>Shows a member's summary; with details also its name, id and the members it refers to.</summary>
+    /// <summary>Shows a member's summary; with details also its type's name, its id and the members it refers to.</summary>
     public class OOMemberHelp : ComponentBase
     {
         [Parameter] public XmlDocumentationReader.MemberHelp Help { get; set; }
@@ -138,11 +138,11 @@ namespace DRATERIA.Presentation.Component.Base.Components.Documentation
                 builder.AddContent(7, "×");
                 builder.CloseElement();
             }
-            if (ShowDetails)
+            if (ShowDetails && Context != null)
             {
                 builder.OpenElement(8, "div");
                 builder.AddAttribute(9, "class", "fw-bold");
-                builder.AddContent(10, Context?.FullName ?? Help.Id);
+                builder.AddContent(10, Context.FullName);
                 builder.CloseElement();
             }
             builder.OpenElement(11, "p");
