@@ -30,6 +30,17 @@ public class ForecastController : Controller
     public string Any() => "any";
 }
 
+/// <summary>Documented only by the XML files that the test puts in the extensions and plugins folders.</summary>
+[Route("api/installed")]
+public class InstalledController : Controller
+{
+    [HttpGet("extension")]
+    public string Extension() => "extension";
+
+    [HttpGet("plugin")]
+    public string Plugin() => "plugin";
+}
+
 public class ModuleTests
 {
     private const string ModuleDocument = "module-DRATERIA.Documentation.Tests";
@@ -66,6 +77,26 @@ public class ModuleTests
         Assert.Empty(primary.RootElement.GetProperty("paths").EnumerateObject());
         Assert.Contains($"[ReDoc](/api-docs-redoc/{ModuleDocument})", primary.RootElement.GetProperty("info").GetProperty("description").GetString());
         Assert.Contains("[ReDoc](/api-docs)", module.RootElement.GetProperty("info").GetProperty("description").GetString());
+    }
+
+    [Fact]
+    public async Task XmlCommentsComeFromExtensionSubfoldersAndPluginPackages()
+    {
+        static void WriteDocs(string folder, string file, string action, string summary)
+        {
+            Directory.CreateDirectory(folder);
+            File.WriteAllText(Path.Combine(folder, file), $"<doc><members><member name=\"M:{typeof(InstalledController).FullName}.{action}\"><summary>{summary}</summary></member></members></doc>");
+        }
+        var (extensions, plugins) = DRATERIA.Core.Internal.IO.FileSystem.GetExtensionsSubFolders();
+        WriteDocs(Path.Combine(extensions, "Sub"), "ExtensionDocs.xml", "Extension", "From the extensions.");
+        WriteDocs(Path.Combine(plugins, "Package"), "Package.xml", "Plugin", "From the package.");
+        File.WriteAllBytes(Path.Combine(plugins, "Package", "Package.dll"), Array.Empty<byte>());
+        var client = await StartAsync();
+
+        using var module = JsonDocument.Parse(await client.GetStringAsync($"/api-docs/{ModuleDocument}/swagger.json"));
+        var paths = module.RootElement.GetProperty("paths");
+        Assert.Equal("From the extensions.", paths.GetProperty("/api/installed/extension").GetProperty("get").GetProperty("summary").GetString());
+        Assert.Equal("From the package.", paths.GetProperty("/api/installed/plugin").GetProperty("get").GetProperty("summary").GetString());
     }
 
     [Fact]
