@@ -70,7 +70,8 @@ public sealed class ManagerTests : BunitContext
         File.WriteAllText(Path.Combine(_root, "a.md"), "# A\n\n[to b](doc:Proj/b.md)");
         File.WriteAllText(Path.Combine(_root, "b.md"), "# Bee");
         var source = DocumentationArticles.CreateProjectSource("Proj", _root);
-        _cut = Render<OODocumentationManager>(p => p.Add(m => m.AdditionalSources, new[] { source }));
+        var other = DocumentationArticles.CreateProjectSource("Other", Directory.CreateDirectory(Path.Combine(_root, "other")).FullName);
+        _cut = Render<OODocumentationManager>(p => p.Add(m => m.AdditionalSources, new[] { source, other }));
         Click(".oo-docmgr-source", "Proj");
     }
 
@@ -113,6 +114,17 @@ public sealed class ManagerTests : BunitContext
         Click("button[title='Delete article']");
         Assert.False(File.Exists(path));
         Assert.DoesNotContain(_cut.FindAll(".oo-docmgr-article"), a => a.TextContent == "c.md");
+    }
+
+    [Fact]
+    public void AnotherOpenSourceGetsNoButtonsForTheShownArticle()
+    {
+        Click(".oo-docmgr-article", "b.md");
+        Click(".oo-docmgr-source", "Other");
+        Assert.Equal("b.md", _cut.Find(".oo-docmgr-title").TextContent);
+        Assert.Empty(_cut.FindAll("button[title='Delete article']"));
+        Click(".oo-docmgr-source", "Proj");
+        Assert.NotEmpty(_cut.FindAll("button[title='Delete article']"));
     }
 
     [Fact]

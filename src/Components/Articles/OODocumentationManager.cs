@@ -40,9 +40,11 @@ public class OODocumentationManager : ControlBase
 
     /// <summary>
     /// This is the source expanded in the left column. Save, create, delete and the edit buttons
-    /// act on it. Collapsing it hides those buttons while the article stays displayed.
+    /// act on it. Collapsing it, or opening another source than the article's, hides those buttons
+    /// while the article stays displayed.
     /// </summary>
     private DocSource _openSource;
+    private DocSource _articleSource;
     private string _articlePath;
     private string _content;
     private bool _editMode;
@@ -135,6 +137,7 @@ public class OODocumentationManager : ControlBase
             _articles = DocumentationArticles.GetArticles(source);
         }
 
+        _articleSource = source;
         _articlePath = relativePath;
         // A missing article is shown as an empty document, not null.
         _content = DocumentationArticles.ReadArticle(source, relativePath) ?? "";
@@ -173,8 +176,8 @@ public class OODocumentationManager : ControlBase
     private async Task SaveAsync()
     {
         // The `!= true` test also rejects a null _openSource. Save, create and delete only act on
-        // an expanded, editable source.
-        if (_openSource?.CanEdit != true || _articlePath == null) return;
+        // an expanded, editable source, and save and delete only on the article's own source.
+        if (_openSource?.CanEdit != true || _openSource != _articleSource || _articlePath == null) return;
         try
         {
             if (_editor != null)
@@ -223,7 +226,7 @@ public class OODocumentationManager : ControlBase
 
     private async Task DeleteArticleAsync()
     {
-        if (_openSource?.CanEdit != true || _articlePath == null) return;
+        if (_openSource?.CanEdit != true || _openSource != _articleSource || _articlePath == null) return;
         // Deleting takes two clicks. The first only arms the confirmation and shows "Confirm?".
         // Toggling a source, loading an article or toggling edit mode disarms it.
         if (!_confirmDelete)
@@ -519,8 +522,8 @@ public class OODocumentationManager : ControlBase
         if (_articlePath != null)
         {
             // Edit, save, link and delete buttons appear only for an editable open source with an
-            // article selected.
-            if (_openSource?.CanEdit ?? false)
+            // article of its own selected.
+            if ((_openSource?.CanEdit ?? false) && _openSource == _articleSource)
             {
                 __builder.OpenElement(50, "button");
                 __builder.AddAttribute(51, "class", "btn btn-outline-secondary btn-sm");
@@ -569,8 +572,8 @@ public class OODocumentationManager : ControlBase
         __builder.CloseElement();
         if (_editMode && _articlePath != null)
         {
-            // The formatting bar appears only in edit mode, for an editable source.
-            if (_openSource?.CanEdit ?? false)
+            // The formatting bar appears only in edit mode, for the article's own editable source.
+            if ((_openSource?.CanEdit ?? false) && _openSource == _articleSource)
             {
                 __builder.OpenElement(81, "div");
                 __builder.AddAttribute(82, "class", "oo-docmgr-mdbar");
