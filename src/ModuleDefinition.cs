@@ -323,7 +323,7 @@ public class ModuleDefinition : ModuleBase, IConfigureServicesAction
 		// Registers SwaggerGen. The arguments are the primary document name, the base folder, the
 		// extension folder, whether to scan its subfolders, and the plugin folder. Always returns
 		// true.
-		Func<string, string, string, bool, string, bool> addSwaggerGenC = (name, path, extPath, incExtSubPath, plginPath) =>
+		Func<string, string, string, bool, string, bool> addSwaggerGen = (name, path, extensionFolder, includingSubpaths, pluginFolder) =>
 		{
 		services.AddSwaggerGen(c =>
 		{
@@ -398,9 +398,6 @@ public class ModuleDefinition : ModuleBase, IConfigureServicesAction
 
             IncludeXmls(c, path, added);
 
-            var extensionFolder = extPath;
-            var includingSubpaths = incExtSubPath;
-
             if (!string.IsNullOrWhiteSpace(extensionFolder))
             {
                 if (extensionFolder != path)
@@ -418,9 +415,9 @@ public class ModuleDefinition : ModuleBase, IConfigureServicesAction
                 }
             }
 
-            if (!string.IsNullOrWhiteSpace(plginPath))
+            if (!string.IsNullOrWhiteSpace(pluginFolder))
             {
-                var dirs = Directory.GetDirectories(plginPath);
+                var dirs = Directory.GetDirectories(pluginFolder);
 
                 foreach (var dir in dirs)
                 {
@@ -431,7 +428,7 @@ public class ModuleDefinition : ModuleBase, IConfigureServicesAction
                         continue;
 
                     var package = Packages.IdentifyNuGetPackage(
-                        plginPath, packageName,
+                        pluginFolder, packageName,
                         null, null, true, null
                     );
 
@@ -439,7 +436,7 @@ public class ModuleDefinition : ModuleBase, IConfigureServicesAction
                     // the package resolves to a folder.
                     if (!string.IsNullOrWhiteSpace(package?.PackageFolder))
                     {
-                        var pkgPath = Path.GetDirectoryName(package?.AssemblyFilePath);
+                        var pkgPath = Path.GetDirectoryName(package.AssemblyFilePath);
                         IncludeXmls(c, pkgPath, added);
                     }
                 }
@@ -460,13 +457,13 @@ public class ModuleDefinition : ModuleBase, IConfigureServicesAction
 			var (extValue, pluginValue) = DRATERIA.Core.Internal.IO.FileSystem.GetExtensionsSubFolders();
 			// Defaults to true when the setting is missing or not a boolean.
 			var included = (config["Packages:IncludingSubpaths"]?.ToBooleanOrNull()).GetValueOrDefault(true);
-			addSwaggerGenC.Invoke(primaryDocumentName, AppContext.BaseDirectory, extValue, included, pluginValue);
+			addSwaggerGen.Invoke(primaryDocumentName, AppContext.BaseDirectory, extValue, included, pluginValue);
 		}
 		else
 		{
 			// Without an environment or configuration, only the XML files in the base directory
 			// are included.
-			addSwaggerGenC.Invoke(primaryDocumentName, AppContext.BaseDirectory, null, false, null);
+			addSwaggerGen.Invoke(primaryDocumentName, AppContext.BaseDirectory, null, false, null);
 		}
 
 		if (activateSwaggerCorrections)
