@@ -13,9 +13,9 @@ namespace DRATERIA.Documentation.Swagger
     {
         public CustomSwaggerGenerator(
             IApiDescriptionGroupCollectionProvider apiDescriptionsProvider, 
-            ISchemaGenerator schemaRegistryFactory, 
-            SwaggerGeneratorOptions optionsAccessor)
-            : base(optionsAccessor, apiDescriptionsProvider, schemaRegistryFactory)
+            ISchemaGenerator schemaGenerator, 
+            SwaggerGeneratorOptions options)
+            : base(options, apiDescriptionsProvider, schemaGenerator)
         {
             string documentName = null;
 
@@ -23,8 +23,8 @@ namespace DRATERIA.Documentation.Swagger
             foreach (var apiDesc in apiDescriptionsProvider.ApiDescriptionGroups.Items
                 .SelectMany(group => group.Items)
                 .Where(apiDesc => string.IsNullOrEmpty(apiDesc.HttpMethod))
-                .Where(apiDesc => !optionsAccessor.IgnoreObsoleteActions || !apiDesc.CustomAttributes().OfType<ObsoleteAttribute>().Any())
-                .Where(apiDesc => optionsAccessor.DocInclusionPredicate(documentName, apiDesc)))
+                .Where(apiDesc => !options.IgnoreObsoleteActions || !apiDesc.CustomAttributes().OfType<ObsoleteAttribute>().Any())
+                .Where(apiDesc => options.DocInclusionPredicate(documentName, apiDesc)))
             {
                 // Obsolete actions, when obsolete actions are ignored, and actions the inclusion
                 // predicate rejects keep their empty method.
