@@ -84,8 +84,8 @@ public static class DocumentationArticles
   {
     try
     {
-      var assemblyName = assembly == null ? null : assembly.GetName().Name;
-      var location = assembly == null ? null : assembly.Location;
+      var assemblyName = assembly?.GetName().Name;
+      var location = assembly?.Location;
       if (string.IsNullOrEmpty(location) || string.IsNullOrEmpty(assemblyName))
         return null;
 

@@ -264,17 +264,17 @@ public class OODocumentationManager : ControlBase
         if (docLink.HasValue)
         {
             DocSource source = _sources.FirstOrDefault(
-                s => string.Equals(s.Name, docLink.Value.Item1, StringComparison.OrdinalIgnoreCase));
-            if (source != null) await LoadArticleAsync(source, docLink.Value.Item2);
+                s => string.Equals(s.Name, docLink.Value.source, StringComparison.OrdinalIgnoreCase));
+            if (source != null) await LoadArticleAsync(source, docLink.Value.article);
             return;
         }
 
         // Link ad API: api:T:Tipo | api:M:Tipo.Membro | api:Tipo
-        if (href.StartsWith("api:", StringComparison.OrdinalIgnoreCase))
+        if (href.StartsWith(DocumentationArticles.ApiScheme, StringComparison.OrdinalIgnoreCase))
         {
             // The prefix test ignores case, so "API:" is accepted too. The slice drops the first
             // four characters whatever their case, for example "api:T:Ns.Foo" becomes "T:Ns.Foo".
-            ResolveApiLink(href["api:".Length..]);
+            ResolveApiLink(href[DocumentationArticles.ApiScheme.Length..]);
             await NeedRefreshAsync();
         }
     }
